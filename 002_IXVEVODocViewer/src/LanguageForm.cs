@@ -1,0 +1,163 @@
+using System;
+using System.Windows.Forms;
+using IXVEVO.Doc;
+using System.Drawing;
+using System.Security.Permissions;
+
+
+namespace IXVEVO.DocViewer
+{
+    /// <summary>
+    /// Form to display the Language display for selecting Primary language and secondary language.
+    /// </summary>
+    [PermissionSet(SecurityAction.Demand, Name = "FullTrust")]
+    public class LanguageForm : Form
+    {
+        private Label primaryLangLbl;
+        private Label secondaryLangLbl;
+
+        private ComboBox PrimaryLanguageBox;
+        private ComboBox SecondaryLanguageBox;
+
+        public int PrimaryLanguageCode
+        {
+            get
+            { 
+                // Relies on the combo items being added in Enum.GetValues order, so an index maps
+                // back to its enum value. A SelectedIndex of -1, when nothing is selected, makes
+                // this indexing throw.
+                LanguageCode[] LanguageCodes = (LanguageCode[])Enum.GetValues(typeof(LanguageCode));
+                return (int)LanguageCodes[PrimaryLanguageBox.SelectedIndex];                
+            }
+        }
+
+        public int SecondaryLanguageCode
+        {
+            get 
+            {
+                 // Same index-to-enum mapping as PrimaryLanguageCode.
+                 LanguageCode[] LanguageCodes = (LanguageCode[])Enum.GetValues(typeof(LanguageCode));
+                 return (int)LanguageCodes[SecondaryLanguageBox.SelectedIndex];
+            }
+        }
+
+        /// <summary>
+        /// primLangID and secLangID are culture identifiers; mirrored switches the whole dialog to
+        /// right-to-left.
+        /// </summary>
+        public LanguageForm(string title, string primLangLabel, string secLangLabel, int primLangID, int secLangID, bool mirrored)
+        {
+            this.Text = title;
+            this.AutoSize = true;
+            this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            this.FormBorderStyle = FormBorderStyle.FixedDialog;
+            this.CenterToScreen();
+
+            TableLayoutPanel tableLayoutPanel = new TableLayoutPanel();
+            tableLayoutPanel.Parent = this;
+            tableLayoutPanel.AutoSize = true;
+            tableLayoutPanel.CellBorderStyle = TableLayoutPanelCellBorderStyle.None;
+            // Children fill the grid row by row in the order they are parented: both labelled
+            // combos, then two fillers, then OK and Cancel in the last row.
+            tableLayoutPanel.ColumnCount = 2;
+            tableLayoutPanel.RowCount = 4;
+            tableLayoutPanel.Padding = new Padding(this.Font.Height);
+            tableLayoutPanel.SuspendLayout();
+
+            primaryLangLbl = new Label();
+            primaryLangLbl.Text = primLangLabel;
+            primaryLangLbl.AutoSize = true;
+            primaryLangLbl.Parent = tableLayoutPanel;
+            primaryLangLbl.Anchor = AnchorStyles.Left;
+            primaryLangLbl.Font = new Font("Arial", 10, FontStyle.Regular);
+            
+
+            PrimaryLanguageBox = new ComboBox(); // Primary Language combo box
+            PrimaryLanguageBox.AutoSize = false;
+            PrimaryLanguageBox.Width = 240;
+            PrimaryLanguageBox.Parent = tableLayoutPanel;
+
+
+            secondaryLangLbl = new Label();
+            secondaryLangLbl.Text = secLangLabel;
+            secondaryLangLbl.AutoSize = true;
+            secondaryLangLbl.Parent = tableLayoutPanel;
+            secondaryLangLbl.Anchor = AnchorStyles.Left;
+            secondaryLangLbl.Font = new Font("Arial", 10, FontStyle.Regular);
+
+
+            SecondaryLanguageBox = new ComboBox(); // Secondary Language combo box
+            SecondaryLanguageBox.AutoSize = false;
+            SecondaryLanguageBox.Width = 240;
+            SecondaryLanguageBox.Parent = tableLayoutPanel;
+
+            secondaryLangLbl.Location = new Point(PrimaryLanguageBox.Location.X, SecondaryLanguageBox.Location.Y);
+
+            // The two empty fillers take the third row so the buttons fall into the fourth.
+            Label filler = new Label();
+            filler.Parent = tableLayoutPanel;
+            filler.AutoSize = true;
+            filler.Anchor = AnchorStyles.None;
+            filler.Text = "";
+            filler.Font = new Font("Arial", 10, FontStyle.Regular);
+            filler.Margin = new Padding(this.Font.Height / 3);
+
+            filler = new Label();
+            filler.Parent = tableLayoutPanel;
+            filler.AutoSize = true;
+            filler.Anchor = AnchorStyles.None;
+            filler.Text = "";
+            filler.Font = new Font("Arial", 10, FontStyle.Regular);
+            filler.Margin = new Padding(this.Font.Height / 3);
+
+            Button OkayButton = new Button();
+            OkayButton.Text = "Ok";
+            OkayButton.AutoSize = true;
+            OkayButton.Parent = tableLayoutPanel;
+            OkayButton.Anchor = AnchorStyles.Right;
+            OkayButton.DialogResult = DialogResult.OK;
+            Button CancelButton = new Button();
+            CancelButton.Text = "Cancel";
+            CancelButton.AutoSize = true;
+            CancelButton.Parent = tableLayoutPanel;
+            // Closing with this button yields DialogResult.No, not Cancel, so callers should test
+            // for OK.
+            CancelButton.DialogResult = DialogResult.No;
+            CancelButton.Anchor = AnchorStyles.Left;
+
+            // Each enum value must be a valid culture identifier, or the CultureInfo constructor
+            // throws.
+            foreach (LanguageCode LangCode in Enum.GetValues(typeof(LanguageCode)))
+            {
+                System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo((int)LangCode);
+
+                PrimaryLanguageBox.Items.Add(culture.NativeName);
+                SecondaryLanguageBox.Items.Add(culture.NativeName);
+
+            }
+
+            System.Globalization.CultureInfo PrimaryCulture = new System.Globalization.CultureInfo(primLangID);
+            System.Globalization.CultureInfo SecondaryCulture = new System.Globalization.CultureInfo(secLangID);
+
+            // Setting Text selects the item with the same native name. If the ID is not among the
+            // enum values, no item is selected and SelectedIndex stays -1.
+            PrimaryLanguageBox.Text = PrimaryCulture.NativeName;
+            SecondaryLanguageBox.Text = SecondaryCulture.NativeName;
+
+            if (mirrored)
+            {
+                this.RightToLeft = RightToLeft.Yes;
+                // RightToLeftLayout mirrors the form only together with RightToLeft.Yes.
+                this.RightToLeftLayout = true;
+            }
+            else
+            {
+                this.RightToLeft = RightToLeft.No;
+                this.RightToLeftLayout = false;
+            }
+
+            tableLayoutPanel.ResumeLayout();
+        }
+
+    }
+}
