@@ -19,7 +19,7 @@ namespace IXVEVO.Doc
     /// </summary>
     public class CheetahIndex
     {
-        protected Dictionary<string, List<KeyReference>> cheetahDictionary;
+        protected Dictionary<string, List<KeyReference>> cheetahDictionary = new Dictionary<string, List<KeyReference>>();
 
         protected class IndexObject
         {
