@@ -125,24 +125,19 @@ namespace IXVEVO.DocViewer
             CancelButton.DialogResult = DialogResult.No;
             CancelButton.Anchor = AnchorStyles.Left;
 
-            // Each enum value must be a valid culture identifier, or the CultureInfo constructor
-            // throws.
+            // A language whose culture the runtime lacks is listed by its LanguageCode name, so every
+            // enum value keeps its place in the list.
             foreach (LanguageCode LangCode in Enum.GetValues(typeof(LanguageCode)))
             {
-                System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo((int)LangCode);
-
-                PrimaryLanguageBox.Items.Add(culture.NativeName);
-                SecondaryLanguageBox.Items.Add(culture.NativeName);
+                PrimaryLanguageBox.Items.Add(NativeName((int)LangCode));
+                SecondaryLanguageBox.Items.Add(NativeName((int)LangCode));
 
             }
 
-            System.Globalization.CultureInfo PrimaryCulture = new System.Globalization.CultureInfo(primLangID);
-            System.Globalization.CultureInfo SecondaryCulture = new System.Globalization.CultureInfo(secLangID);
-
             // Setting Text selects the item with the same native name. If the ID is not among the
             // enum values, no item is selected and SelectedIndex stays -1.
-            PrimaryLanguageBox.Text = PrimaryCulture.NativeName;
-            SecondaryLanguageBox.Text = SecondaryCulture.NativeName;
+            PrimaryLanguageBox.Text = NativeName(primLangID);
+            SecondaryLanguageBox.Text = NativeName(secLangID);
 
             if (mirrored)
             {
@@ -157,6 +152,18 @@ namespace IXVEVO.DocViewer
             }
 
             tableLayoutPanel.ResumeLayout();
+        }
+
+        private static string NativeName(int lcid)
+        {
+            try
+            {
+                return new System.Globalization.CultureInfo(lcid).NativeName;
+            }
+            catch (System.Globalization.CultureNotFoundException)
+            {
+                return ((LanguageCode)lcid).ToString();
+            }
         }
 
     }

@@ -125,7 +125,7 @@ namespace IXVEVO.DocViewer
             }
             else
             {
-                if (settings.PrimaryLanguageCode == LanguageCode.xa0000)  // Locale Independed returned as language code 'xa0000'
+                if (settings.PrimaryLanguageCode == (LanguageCode)System.Globalization.CultureInfo.InvariantCulture.LCID)  // Locale Independed returned as language code 'xa0000'
                 {
                     _translate = new Translator(new DirectoryInfo(strtransPath));
                 }
@@ -133,7 +133,7 @@ namespace IXVEVO.DocViewer
                 {
                     // Saved languages are restored only when neither code is xa0000. Otherwise the
                     // translator is built with its default languages.
-                    if (settings.SecondaryLanguageCode == LanguageCode.xa0000)  // Locale Independed returned as language code 'xa0000'
+                    if (settings.SecondaryLanguageCode == (LanguageCode)System.Globalization.CultureInfo.InvariantCulture.LCID)  // Locale Independed returned as language code 'xa0000'
                     {
                         _translate = new Translator(new DirectoryInfo(strtransPath));
                     }
@@ -567,7 +567,7 @@ namespace IXVEVO.DocViewer
                 {
                     switch (docNode.Type)
                     {
-                        case DocumentType.Manual:
+                        case DocumentType.cheetah:
                             {
                                 // ALTID replaces ID only when isALT is set and ALTID is non-empty.
                                 if (isALT && (docNode.ALTID != null && docNode.ALTID != ""))
@@ -583,7 +583,7 @@ namespace IXVEVO.DocViewer
                                 _browser.Url = new Uri(url);
                                 break;
                             }
-                        case DocumentType.Document:
+                        case DocumentType.html:
                             {
                                 // Documents live under their category folder, so the language
                                 // folder is resolved for the category instead of the document ID.
@@ -592,14 +592,14 @@ namespace IXVEVO.DocViewer
                                 _browser.Url = new Uri(url);
                                 break;
                             }
-                        case DocumentType.Category:
+                        case DocumentType.category:
                             {
                                 // Category nodes have no file, so a title page is generated in
                                 // memory from the category name.
                                 this.CreateCategoryPage(docNode.Name);
                                 break;
                             }
-                        case DocumentType.Pdf:
+                        case DocumentType.pdf:
                             {
                                 // The PDF path comes from the Helper lookup for the chosen
                                 // languages instead of being built here.
@@ -695,7 +695,7 @@ namespace IXVEVO.DocViewer
 
             // Keep the tooltips same regardless of WS
             // http://support.microsoft.com/kb/308391
-            if (_translate.PrimaryLanguage == LanguageCode.ar || _translate.PrimaryLanguage == LanguageCode.he)
+            if (_translate.PrimaryLanguage == LanguageCode.arabic || _translate.PrimaryLanguage == LanguageCode.hebrew)
             {
                 this.RightToLeft = RightToLeft.Yes;
                 this.RightToLeftLayout = true;
@@ -726,11 +726,11 @@ namespace IXVEVO.DocViewer
             // These East Asian languages get MS Sans Serif; all others use Arial at the same size.
             switch (_translate.PrimaryLanguage)
             {
-                case LanguageCode.zhHant:
-                case LanguageCode.ja:
-                case LanguageCode.ko:
-                case LanguageCode.zh:
-                case LanguageCode.zhHK:
+                case LanguageCode.chinese_traditional:
+                case LanguageCode.japanese:
+                case LanguageCode.korean:
+                case LanguageCode.chinese_simplified:
+                case LanguageCode.chinese_hong_kong:
                     tree.Font = new Font("MS Sans Serif", 16);
                     break;
                 default:
@@ -753,7 +753,7 @@ namespace IXVEVO.DocViewer
                 toc = new DocViewerTableOfContents(_translate);
                 toc.ALTEntry = isALT;
                 toc.Load(tocs[0]);
-                this.version = tocs[0].Substring(tocs[0].IndexOf("\\ug") + 3, 7);
+                this.version = Path.GetFileName(tocs[0]).Substring(2, 7);
             }
             else
             {
@@ -782,7 +782,7 @@ namespace IXVEVO.DocViewer
 
                 if (docNode != null)
                 {
-                    if (docNode.Type == DocumentType.Document)
+                    if (docNode.Type == DocumentType.html)
                     {
                         KeyReference keyref;
                         keyref.File = docNode.ID;
@@ -791,7 +791,7 @@ namespace IXVEVO.DocViewer
                         // same category and ID abort SetTexts.
                         keyrefTreeNode.Add(keyref, node);
                     }
-                    else if (docNode.Type == DocumentType.Pdf)
+                    else if (docNode.Type == DocumentType.pdf)
                     {
                         // PDF keys store the fields swapped relative to document keys: Category
                         // goes in File and ID goes in ID. Any lookup for a PDF node must build its
