@@ -25,19 +25,23 @@ namespace IXVEVO.Tests
 
         public ViewerTests()
         {
-            // Start from no saved settings: the store is the one MainForm opens.
             using (MainForm unshown = new MainForm(new string[0]))
-            {
-                IsolatedStorageFile store = Field<IsolatedStorageFile>(unshown, "store");
-                if (store.GetFileNames("HPDocViewerSettings.xml").Length > 0)
-                    store.DeleteFile("HPDocViewerSettings.xml");
-            }
+                DeleteSettings(unshown);
         }
 
         public void Dispose()
         {
             form.Dispose();
+            DeleteSettings(form);
             content.Dispose();
+        }
+
+        /// <summary>Deletes the saved languages from the store that MainForm opens.</summary>
+        private static void DeleteSettings(MainForm owner)
+        {
+            IsolatedStorageFile store = Field<IsolatedStorageFile>(owner, "store");
+            if (store.GetFileNames("HPDocViewerSettings.xml").Length > 0)
+                store.DeleteFile("HPDocViewerSettings.xml");
         }
 
         private void Start(params string[] args)
