@@ -60,6 +60,7 @@ namespace System.Data.OleDb
             AreaReference area = new AreaReference(name.RefersToFormula, SpreadsheetVersion.EXCEL97);
             ISheet sheet = workbook.GetSheet(area.FirstCell.SheetName);
             DataFormatter formatter = new DataFormatter();
+            int before = dataTable.Rows.Count;
             int firstColumn = area.FirstCell.Col;
             int columns = area.LastCell.Col - firstColumn + 1;
 
@@ -84,7 +85,7 @@ namespace System.Data.OleDb
                     dataTable.Rows.Add(values);
                 }
             }
-            return dataTable.Rows.Count;
+            return dataTable.Rows.Count - before;
         }
     }
 }
