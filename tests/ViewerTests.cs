@@ -233,6 +233,10 @@ namespace IXVEVO.Tests
             Tree.SelectedNode = Manual;
             Assert.EndsWith("/pguide/fr_ww/userguide.html", Shown);
 
+            // Nothing picked in either box, as after typing free text: the languages stay as they were.
+            ChooseLanguages((LanguageCode)0, (LanguageCode)0);
+            Assert.Equal("Guides de l'utilisateur", form.Text);
+
             ChooseLanguages(LanguageCode.arabic, LanguageCode.english);
             Assert.Equal(RightToLeft.Yes, form.RightToLeft);
             Assert.True(form.RightToLeftLayout);

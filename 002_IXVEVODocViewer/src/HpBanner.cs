@@ -75,7 +75,14 @@ namespace IXVEVO.DocViewer
             StringFormat Format = new StringFormat();
             Format.Alignment = StringAlignment.Near;
             Format.LineAlignment = StringAlignment.Center;
-            g.DrawString(Text, Font, new SolidBrush(Color.Black), RenderRect, Format);
+            g.DrawString(Text, Font, Brushes.Black, RenderRect, Format);
+
+            b.Dispose();
+            m.Dispose();
+            mResize.Dispose();
+            IXVEVO.Dispose();
+            HPResize.Dispose();
+            Format.Dispose();
         }
 
         protected override void OnResize(EventArgs eventargs)

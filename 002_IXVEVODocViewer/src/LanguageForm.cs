@@ -19,13 +19,18 @@ namespace IXVEVO.DocViewer
         private ComboBox PrimaryLanguageBox;
         private ComboBox SecondaryLanguageBox;
 
+        // The culture identifiers passed in, kept while nothing is selected in their box.
+        private int primaryLanguageID;
+        private int secondaryLanguageID;
+
         public int PrimaryLanguageCode
         {
             get
             { 
                 // Relies on the combo items being added in Enum.GetValues order, so an index maps
-                // back to its enum value. A SelectedIndex of -1, when nothing is selected, makes
-                // this indexing throw.
+                // back to its enum value. When nothing is selected (free text, or an ID outside the
+                // enum), the language passed in stays.
+                if (PrimaryLanguageBox.SelectedIndex < 0) return primaryLanguageID;
                 LanguageCode[] LanguageCodes = (LanguageCode[])Enum.GetValues(typeof(LanguageCode));
                 return (int)LanguageCodes[PrimaryLanguageBox.SelectedIndex];                
             }
@@ -36,6 +41,7 @@ namespace IXVEVO.DocViewer
             get 
             {
                  // Same index-to-enum mapping as PrimaryLanguageCode.
+                 if (SecondaryLanguageBox.SelectedIndex < 0) return secondaryLanguageID;
                  LanguageCode[] LanguageCodes = (LanguageCode[])Enum.GetValues(typeof(LanguageCode));
                  return (int)LanguageCodes[SecondaryLanguageBox.SelectedIndex];
             }
@@ -48,6 +54,8 @@ namespace IXVEVO.DocViewer
         public LanguageForm(string title, string primLangLabel, string secLangLabel, int primLangID, int secLangID, bool mirrored)
         {
             this.Text = title;
+            primaryLanguageID = primLangID;
+            secondaryLanguageID = secLangID;
             this.AutoSize = true;
             this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
