@@ -101,6 +101,9 @@ namespace IXVEVO.Tests
             Assert.Equal(new[] { "Deeper", "deep.html", "m1" }, new[] { deeper.Name, deeper.ID, deeper.Category });
             Assert.Equal(DocumentType.html, deeper.Type);
 
+            File.WriteAllText(userGuide, "<div><a name=\"top\"></a><h2 class=\"title\">Boxed Guide<a name=\"title\"></a></h2></div>\n");
+            Assert.Equal("Boxed Guide", new CheetahTableOfContents("m1", hhc).Node.Name);
+
             File.Delete(userGuide);
             Assert.Equal("Top", new CheetahTableOfContents("m1", hhc).Node.Name);
         }

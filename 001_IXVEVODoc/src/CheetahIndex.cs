@@ -45,9 +45,11 @@ namespace IXVEVO.Doc
             // Convert the file to a string
             Encoding encode = Helper.GetEncoding(fileName);
 
-            // This reader is never disposed.
-            StreamReader sr = new StreamReader(fileName, encode);
-            string context = sr.ReadToEnd();
+            string context;
+            using (StreamReader sr = new StreamReader(fileName, encode))
+            {
+                context = sr.ReadToEnd();
+            }
 
             // Parse the html file into object tags
             CheetahTag[] tags = CheetahTag.Parse(context);

@@ -149,9 +149,8 @@ namespace IXVEVO.Doc
                 Encoding fileEncoding = Helper.GetEncoding(file);
                 using (StreamReader sr = new StreamReader(file, fileEncoding))
                 {
-                    // This needs at least one character after "h2", so a bare "<h2>" followed by
-                    // end of line does not match.
-                    Regex h2tag = new Regex("<h2[^>]");
+                    // Matches "<h2>" and "<h2 ...>" alike.
+                    Regex h2tag = new Regex("<h2[^>]*>");
                     Match h2tag_match = null;
                     string line = null;
                     while ((line = sr.ReadLine()) != null)
@@ -159,8 +158,8 @@ namespace IXVEVO.Doc
                         h2tag_match = h2tag.Match(line);
                         if (h2tag_match.Success)
                         {
-                            int startPos = line.IndexOf(">");
-                            int endPos = line.IndexOf("<a");
+                            int startPos = line.IndexOf(">", h2tag_match.Index);
+                            int endPos = line.IndexOf("<a", startPos);
 
                             if(endPos > 0)
                             {
