@@ -151,10 +151,10 @@ namespace IXVEVO.Doc
 
             OleDbConnection cnn = new OleDbConnection(cnnstr);
             string sqlSelect = "SELECT * FROM " + namedRange;
-            OleDbDataAdapter cmd = new OleDbDataAdapter(sqlSelect, cnn);
+            OleDbDataAdapter adapter = new OleDbDataAdapter(sqlSelect, cnn);
 
             DataTable pages = new DataTable();
-            cmd.Fill(pages);
+            adapter.Fill(pages);
 
             return pages;
         }

@@ -15,7 +15,7 @@ namespace IXVEVO.Doc
         private List<DocumentNode> nodes = new List<DocumentNode>();
         private Translator translator;
         private bool altEntry;
-        private CheetahIndex cheetaIndexes;
+        private CheetahIndex cheetahIndexes;
 
         public DocViewerTableOfContents()
         {
@@ -38,9 +38,9 @@ namespace IXVEVO.Doc
         /// <summary>
         /// The keyword index of every manual, merged by Load.
         /// </summary>
-        public CheetahIndex CheetaIndexes
+        public CheetahIndex CheetahIndexes
         {
-            get { return cheetaIndexes; }
+            get { return cheetahIndexes; }
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace IXVEVO.Doc
             {
                 nodes = (List<DocumentNode>)serializer.Deserialize(reader);
             }
-            cheetaIndexes = new CheetahIndex();
+            cheetahIndexes = new CheetahIndex();
             JoinHelpFiles(nodes);
         }
 
@@ -107,7 +107,7 @@ namespace IXVEVO.Doc
                         CheetahTableOfContents contents = new CheetahTableOfContents(id, Path.Combine(folder, "htmltoc.hhc"));
                         node.Name = contents.Node.Name;
                         node.Nodes = contents.Node.Nodes;
-                        CheetahIndex.Merge(cheetaIndexes, CheetahIndex.GetCheetahIndex(Path.Combine(folder, "htmlindex.hhk"), id));
+                        CheetahIndex.Merge(cheetahIndexes, CheetahIndex.GetCheetahIndex(Path.Combine(folder, "htmlindex.hhk"), id));
                         break;
                     case DocumentType.category:
                         node.Name = translator[node.Name];

@@ -850,7 +850,7 @@ namespace IXVEVO.DocViewer
             InfoPnl.SetFlowBreak(label1, true);
 
             // The index is searched with lowercased text. An empty string is passed through as-is.
-            KeyReference[] results = toc.CheetaIndexes.Search(keywords.ToLower());
+            KeyReference[] results = toc.CheetahIndexes.Search(keywords.ToLower());
 
             if (results == null || results.Length <= 0)
             {
