@@ -40,7 +40,6 @@ namespace IXVEVO.Doc
         public static CheetahIndex GetCheetahIndex(string fileName, string id)
         {
             CheetahIndex cheetahIndex = new CheetahIndex();
-            cheetahIndex.cheetahDictionary = new Dictionary<string, List<KeyReference>>();
 
             // Convert the file to a string
             Encoding encode = Helper.GetEncoding(fileName);
@@ -94,8 +93,7 @@ namespace IXVEVO.Doc
             {
                 if (c.cheetahDictionary.ContainsKey(s))
                 {
-                    List<KeyReference> tempNodes = new List<KeyReference>();
-                    tempNodes = c.cheetahDictionary[s];
+                    List<KeyReference> tempNodes = c.cheetahDictionary[s];
                     bool dupe = false;
                     foreach(KeyReference key in tempNodes)
                     {

@@ -209,7 +209,6 @@ namespace IXVEVO.Doc
                             node = new DocumentNode();
                             node.Category = this._id;
                             _tagEnumerator.MoveNext();
-                            tag = _tagEnumerator.Current as CheetahTag;
                             _tagEnumerator.MoveNext();
                             node.Name = ParamValue();
 
@@ -228,7 +227,7 @@ namespace IXVEVO.Doc
         private DocumentNode CreateTopEntry(string text)
         {
             _tagEnumerator.MoveNext();
-            CheetahTag tag = _tagEnumerator.Current as CheetahTag;
+            CheetahTag tag;
 
             MoveNext();
             tag = _tagEnumerator.Current as CheetahTag;

@@ -137,7 +137,7 @@ namespace IXVEVO.Doc
         {
             // Any LCID not listed below falls back to "00", the same code as english.
             string languageCode = "00";
-            switch ((SupportedLcid)lcid)
+            switch (lcid)
             {
                 case SupportedLcid.arabic:
                     languageCode = "17";

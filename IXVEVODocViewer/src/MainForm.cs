@@ -549,7 +549,6 @@ namespace IXVEVO.DocViewer
             this.PopulateStack();
 
             DocumentNode docNode = e.Node.Tag as DocumentNode;
-            currentNode = new TreeNode();
             currentNode = e.Node;
 
             ShowNode(docNode);
@@ -757,8 +756,7 @@ namespace IXVEVO.DocViewer
             }
             else
             {
-                System.Exception ex = new System.Exception("Table of Contents file not found");
-                throw ex;
+                throw new System.Exception("Table of Contents file not found");
             }
 
             tree.Nodes.Clear();
@@ -886,7 +884,6 @@ namespace IXVEVO.DocViewer
                 label3.AutoSize = true;
                 label3.Font = new Font("Arial", 12, FontStyle.Bold);
                 InfoPnl.Controls.Add(label3);
-                InfoPnl.SetFlowBreak(label3, true);
                 InfoPnl.SetFlowBreak(label3, true);
             }
 
