@@ -11,7 +11,7 @@ using Xunit;
 namespace IXVEVO.Tests
 {
     /// <summary>
-    /// Jobs 10 to 14: the library as the viewer and the build step call it.
+    /// The library as the viewer and the build step call it.
     /// </summary>
     public class LibraryTests : IDisposable
     {

@@ -14,7 +14,7 @@ using Xunit;
 namespace IXVEVO.Tests
 {
     /// <summary>
-    /// Jobs 1 to 9: the viewer's MainForm as Program.Main builds it, shown under Xvfb in a copy of the
+    /// The viewer's MainForm as Program.Main builds it, shown under Xvfb in a copy of the
     /// example content folder.
     /// </summary>
     public class ViewerTests : IDisposable
